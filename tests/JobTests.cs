@@ -20,6 +20,7 @@ public class JobTests
         File.WriteAllText(file, account);
         HanafosServer server=new HanafosServer();
         server.Start(port, file);
+        File.Delete(file);
         StringWriter output=new StringWriter();
         Console.SetOut(output);
         Console.SetError(output);
