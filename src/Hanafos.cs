@@ -225,7 +225,7 @@ namespace SolvaVo.App.FreeSMS
                 postheader.AddItem("Msg", package.Pages[x]);
                 postheader.AddItem("EmoIdx", 0);
                 postheader.AddItem("SendLenCount", 1);
-                postheader.AddItem("var_ToNumList", package.Recipients[0].Replace("-", "")+",,,,,,,,,,,,,,,,,,,,,,,,,,,,,");
+                postheader.AddItem("var_ToNumList", string.Join(",", package.Recipients).Replace("-", "")+new string(',', 30-package.Recipients.Length));
                 postheader.AddItem("var_FromNum", package.MyNumber.Replace("-", ""));
                 postheader.AddItem("var_Reserved", "F");
                 postheader.AddItem("ReserveTime", "2008-02-29 01:44:00");

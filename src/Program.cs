@@ -58,7 +58,7 @@ namespace SolvaVo.App.FreeSMS
                 {
                     SMS package=new SMS();
                     package.MyNumber=args[first+3];
-                    package.Recipients=new string[] { args[first+4] };
+                    package.Recipients=args[first+4].Split(',');
                     package.Pages=SplitPages(args[first+5], provider.BytesPerPage);
                     provider.Send(package);
                     Console.WriteLine("{0} 페이지를 보냈습니다.", package.Pages.Length);

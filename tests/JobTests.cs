@@ -58,10 +58,11 @@ public class JobTests
     public void SendThenHistoryShowsSentAndFailedPages()
     {
         string message=string.Concat(Enumerable.Repeat("안녕", 20));
-        string output=Run("kim,secret,김하나,골드,1", 0, new string[] { "kim", "secret", "send", "010-1111-2222", "010-3333-4444", message+"하세요" }, new string[] { "kim", "secret", "history" });
+        string output=Run("kim,secret,김하나,골드,1", 0, new string[] { "kim", "secret", "send", "010-1111-2222", "010-3333-4444,010-5555-6666", message+"하세요" }, new string[] { "kim", "secret", "history" });
         Assert.Contains("2 페이지", output);
         Assert.Matches("성공 \\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d:\\d\\d 01033334444 "+message+"\n", output);
         Assert.Contains("실패 - 01033334444 하세요", output);
+        Assert.Contains("실패 - 01055556666 하세요", output);
     }
 
     [Fact]

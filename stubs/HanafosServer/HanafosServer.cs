@@ -85,15 +85,18 @@ namespace SolvaVo.Stubs
                     page=TheFailed.ToString();
                 else if(path=="/sending/SMS_process.asp")
                 {
-                    string sent="<textarea wrap=\"hard\">"+form["Msg"]+"</textarea><input type=\"checkbox\">"+form["var_ToNumList"].Split(',')[0]+"</td>";
-                    int remaining=int.Parse(TheAccount[4]);
-                    if(remaining>0)
+                    foreach(string number in form["var_ToNumList"].Split(',', StringSplitOptions.RemoveEmptyEntries))
                     {
-                        TheAccount[4]=(remaining-1).ToString();
-                        TheSent.Append(sent+"<font color=\"#D83D00\">"+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+"</font>");
+                        string sent="<textarea wrap=\"hard\">"+form["Msg"]+"</textarea><input type=\"checkbox\">"+number+"</td>";
+                        int remaining=int.Parse(TheAccount[4]);
+                        if(remaining>0)
+                        {
+                            TheAccount[4]=(remaining-1).ToString();
+                            TheSent.Append(sent+"<font color=\"#D83D00\">"+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+"</font>");
+                        }
+                        else
+                            TheFailed.Append(sent);
                     }
-                    else
-                        TheFailed.Append(sent);
                     page="<html>전송되었습니다.</html>";
                 }
                 byte[] bytes=TheKoreanEncoding.GetBytes(page);
